@@ -241,9 +241,10 @@ namespace WebToolStarter
         public void JavaStartAbort()
         {
             AbortEvent.Set();
-            if (webreq != null)
+            var req = webreq; // 作業スレッドがnullにしても参照が変わらないよう控える
+            if (req != null)
             {
-                webreq.Abort();
+                req.Abort();
             }
         }
 
@@ -444,12 +445,14 @@ namespace WebToolStarter
         /// <returns>なし</returns>
         private void StartJavaApp(string param)
         {
-            var p = new Process();
-            p.StartInfo.FileName = JAVA_EXE;
-            p.StartInfo.Arguments = param;
-            p.StartInfo.CreateNoWindow = true;
-            p.StartInfo.UseShellExecute = false;
-            p.Start();
+            using (var p = new Process())
+            {
+                p.StartInfo.FileName = JAVA_EXE;
+                p.StartInfo.Arguments = param;
+                p.StartInfo.CreateNoWindow = true;
+                p.StartInfo.UseShellExecute = false;
+                p.Start();
+            }
         }
         #endregion
     }

@@ -93,12 +93,19 @@ namespace WebToolStarter
             {
                 // 自身のプロセスIDは除外して
                 // 同じ実行ファイルが起動しているプロセスを探す
-                if (process.Id != current.Id
-                    && String.Compare(process.MainModule.FileName,
-                                   current.MainModule.FileName, true) == 0)
+                try
                 {
-                    // 自分以外のプロセス
-                    return process;
+                    if (process.Id != current.Id
+                        && String.Compare(process.MainModule.FileName,
+                                       current.MainModule.FileName, true) == 0)
+                    {
+                        // 自分以外のプロセス
+                        return process;
+                    }
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                    // 他ユーザーやビット数の異なるプロセスは参照できないため除外
                 }
             }
 
