@@ -122,7 +122,7 @@ namespace WebToolStarter
 
                 // 起動成功
                 cbProgress?.Invoke((int)SubProcess.Stage.WaitSuccess, null);   // 進捗表示を更新
-                Thread.Sleep(3000); // 起動に時間がかかる場合に続けて実行すると、うまく起動しない可能性があるので、完了通知前に少し待つ
+                Thread.Sleep(WAIT_COMPLETE_START); // 起動に時間がかかる場合に続けて実行すると、うまく起動しない可能性があるので、完了通知前に少し待つ
                 cbSuccess?.Invoke();
             }
             catch (WebException we)

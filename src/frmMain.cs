@@ -223,7 +223,7 @@ namespace WebToolStarter
 
             // バー表示なのでコントロール無効
             control_enabled(true);
-            JavaStartProgress(0, null);
+            JavaStartProgress((int)SubProcess.Stage.DownloadJNLP, null);
 
             // 起動フラグ有効に
             javaStarting = true;
