@@ -61,8 +61,7 @@ namespace WebToolStarter
             // 上限を越えていたら超えた分を取り除く
             if (historyLimit > 0 && history_items.Count > historyLimit)
             {
-                var e = history_items.Count - historyLimit;
-                history_items.RemoveRange(historyLimit, e);
+                history_items.RemoveRange(historyLimit, history_items.Count - historyLimit);
             }
 
             return history_items;

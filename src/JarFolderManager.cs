@@ -61,7 +61,7 @@ namespace WebToolStarter
                         // ファイル削除
                         fi.Delete();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     { }
                 }
             }

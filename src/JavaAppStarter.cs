@@ -170,7 +170,7 @@ namespace WebToolStarter
                 // URLフォーマットエラー
                 cbError?.Invoke(Properties.Resources.ERR_URL_FORMAT); // エラーメッセージ表示
             }
-            catch (XmlException e)
+            catch (XmlException)
             {
                 // 中止
                 if (AbortEvent.WaitOne(0) == true)
@@ -426,7 +426,7 @@ namespace WebToolStarter
                     return sslPolicyErrors == SslPolicyErrors.None;
                 };
 
-            if ((new Uri(uri) is Uri secureUri) && (secureUri.Scheme.Equals(SecureHTTP)))
+            if (new Uri(uri).Scheme.Equals(SecureHTTP))
             {
                 // TLS 1.1 と TLS 1.2 を有効にしておく
                 ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls11| SecurityProtocolType.Tls12;

@@ -85,7 +85,7 @@ namespace WebToolStarter
                 var WTFileName = File.ReadAllLines(WindowTitleFile, WindowTitleEncoding)[0];
                 WindowTitle = WTFileName.Substring(15);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 WindowTitle = "Web Tool Starter";
             }
@@ -95,9 +95,6 @@ namespace WebToolStarter
 
             // バージョン情報
             fileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(myAssembly.Location);
-
-            // Assemblyのバージョン情報
-            Version version = myAssembly.GetName().Version;
 
             // タイトルに埋め込む
             this.Text = WindowTitle;
