@@ -82,8 +82,8 @@ namespace WebToolStarter
             Encoding WindowTitleEncoding = Encoding.GetEncoding("shift_jis");
             try
             {
-                var WTFileName = File.ReadAllLines(WindowTitleFile, WindowTitleEncoding)[0];
-                WindowTitle = WTFileName.Substring(15);
+                var WindowTitleLine = File.ReadAllLines(WindowTitleFile, WindowTitleEncoding)[0];
+                WindowTitle = WindowTitleLine.Substring(15);
             }
             catch (Exception)
             {
